@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.IO;
+using MELLATEC.Offline.Player.Web.UI.DB;
+using System.Resources;
+
+namespace MELLATEC.Offline.Player.Web.UI.Helpers
+{
+    public class DownloadHelper
+    {
+        public static int packageProgess = 0;
+        public static bool DownloadImage(string url, string destination)
+        {
+            try
+            {
+                Uri uri = new Uri(url);
+                using (var client = new WebClient()) client.DownloadFile(uri, destination);
+
+                return true;
+            }
+            catch (Exception)
+            {
+
+                return false;
+            }
+        }
+        public static bool DownloadPackage(string url,string destination,string enctrptedpath, long? unitId)
+        {
+            try
+            {
+                Uri uri = new Uri(url);
+                using (var client = new WebClient())
+                {
+                    packageProgess = 0;
+                    client.DownloadFileCompleted += (obj, arg) =>
+                    {
+                        SharpZipLibHelper.EncryptFile(destination, enctrptedpath);
+                        File.Delete(destination);
+
+                        YDContext cntx = new YDContext();
+                        var model = cntx.BookPackages.FirstOrDefault(x => x.Id == unitId);
+                        model.PackagePath = enctrptedpath;
+                        model.IsDownloaded = true;
+                        cntx.SaveChanges();
+                        packageProgess = 101;
+                    };
+                    client.DownloadProgressChanged += client_DownloadProgressChanged;
+                    new System.Threading.Tasks.Task(() =>
+                        {
+                            client.DownloadFileAsync(uri, destination);
+
+                        }).Start();
+                   
+                }
+                
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static bool DownloadPackage2(string url, string destination)
+        {
+            try
+            {
+                Uri uri = new Uri(url);
+                using (var client = new WebClient())
+                {
+                    client.DownloadProgressChanged += client_DownloadProgressChanged;
+                    new System.Threading.Tasks.Task(() =>
+                    {
+                        client.DownloadFileAsync(uri, destination);
+
+                    }).Start();
+
+                }
+
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private static void updatePackagePath(long? bookUnitPartId, string path)
+        {
+        }
+
+        static void client_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
+        {
+           
+         
+        }
+
+        static void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        {
+            
+             packageProgess = e.ProgressPercentage;
+        }
+
+        public static bool CreateDirectoryIfNeed(string path)
+        {
+            Directory.CreateDirectory(path);
+            return true;
+        }
+
+        public static string GetImageExtension(string url)
+        {
+            return ".jpg";
+        }
+    }
+}
