@@ -11,6 +11,7 @@ namespace MELLATEC.Offline.Player.Web.UI
 
             FilterConfig.RegisterGlobalFilters(GlobalFilters.Filters);
             RouteConfig.RegisterRoutes(RouteTable.Routes);
+            new DB.YDContext().Database.ExecuteSqlCommand(System.IO.File.ReadAllText(Server.MapPath("~/App_Data/schema.sql")));
         }
     }
 }

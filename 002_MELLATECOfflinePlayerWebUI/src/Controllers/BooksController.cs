@@ -458,7 +458,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
         public void _verrardel() {
 
          
-            File.Delete(System.Web.HttpRuntime.AppDomainAppPath + @"\arabellek" + "\\" + "dosya1.zip");
+            System.IO.File.Delete(System.Web.HttpRuntime.AppDomainAppPath + @"\arabellek" + "\\" + "dosya1.zip");
             veryenle();
         }
 

@@ -1,0 +1,8 @@
+-- The tables of YDContext as EF6 maps them; applied when the application starts.
+CREATE TABLE IF NOT EXISTS Accounts (Id integer PRIMARY KEY AUTOINCREMENT, username nvarchar, password nvarchar, is_exited bit NOT NULL, lms_user_id int NOT NULL, lms_name_surname nvarchar, lms_user_mail nvarchar, operation_date datetime NOT NULL, created_date datetime NOT NULL, estimated_logout_date datetime, is_logouted bit NOT NULL, role_id int NOT NULL, versno datetime, verurl nvarchar, sube nvarchar);
+CREATE TABLE IF NOT EXISTS Books (Id integer PRIMARY KEY, Name nvarchar, PicturePath nvarchar, ModifiedDate datetime NOT NULL, OpenId integer, LmsUserId integer);
+CREATE TABLE IF NOT EXISTS BookUnits (Id integer PRIMARY KEY, Name nvarchar, PicturePath nvarchar, ModifiedDate datetime NOT NULL, BookId integer NOT NULL, LmsUserId integer);
+CREATE TABLE IF NOT EXISTS BookPackages (Id integer PRIMARY KEY, PackagePath nvarchar, IsDownloaded bit NOT NULL);
+CREATE TABLE IF NOT EXISTS BookUnitParts (Id integer PRIMARY KEY, Name nvarchar, versiyon int NOT NULL, BookUnitId integer, PackageId integer, ModifiedDate datetime NOT NULL, PackageSize float, PicturePath nvarchar, PackageLink nvarchar, UnitMediaId integer NOT NULL, [Order] integer, LmsUserId integer, IsUpdateAvailable bit NOT NULL);
+CREATE TABLE IF NOT EXISTS Statements (Id integer PRIMARY KEY AUTOINCREMENT, created_date datetime NOT NULL, statement_json nvarchar, user_id integer NOT NULL);
+CREATE TABLE IF NOT EXISTS Subelers (Id integer PRIMARY KEY AUTOINCREMENT, subeid integer NOT NULL, booksubead nvarchar, bookid integer NOT NULL, userid integer NOT NULL, ModifiedDate datetime NOT NULL);

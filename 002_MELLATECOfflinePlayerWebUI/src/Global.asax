@@ -1,0 +1,1 @@
+<%@ Application Inherits="MELLATEC.Offline.Player.Web.UI.MvcApplication" Language="C#" %>
