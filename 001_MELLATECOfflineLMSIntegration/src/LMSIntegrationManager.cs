@@ -43,9 +43,14 @@ namespace MELLATEC.Offline.LMSIntegration
             catch { return new LMSBookList() { ErrorMessage = ConnectErrorMessage, Status = false }; }
         }
 
+        private string LMSAddress
+        {
+            get { return System.Configuration.ConfigurationManager.AppSettings["LMSAddress"] ?? "http://lms.example"; }
+        }
+
         private string ServiceUrl
         {
-            get { return "http://lms.example/Services"; }
+            get { return LMSAddress + "/Services"; }
         }
 
         private string LoginPath { get { return "/Login"; } }
@@ -66,7 +71,7 @@ namespace MELLATEC.Offline.LMSIntegration
         }
 
         public string LRSpath {
-            get { return "http://lms.example/Tincan/"; }
+            get { return LMSAddress + "/Tincan/"; }
         }
 
         public bool CheckAccess()

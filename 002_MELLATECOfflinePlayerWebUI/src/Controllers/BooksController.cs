@@ -24,7 +24,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         public BooksController()
         {
-            loggedMember = Helper.UserManager.GetCurrentMember();
+            loggedMember = Helper.UserManager.GetCurrentMember() ?? new Account();
             ServiceManager = new LMSIntegrationManager();
             Dbcontext = new YDContext();
             appFolder += "\\" + loggedMember.lms_user_id;
@@ -74,7 +74,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
                     string encodeurl = string.Format(
                    @"is_offline_platform={0}&is_win_player=true&lrsendpoint={1}&lrsuname={2}&lrspass={3}&lrsactorname={4}&lrsactormail={5}&open_id={6}&SubeAdi={7}",
                    LMSManager.CheckAccess() ? "false" : "true",
-                   LMSManager.LRSpath,
+                   Uri.EscapeDataString(LMSManager.LRSpath),
                    loggedMember.username,
                   loggedMember.password,
                   loggedMember.lms_name_surname,
