@@ -323,7 +323,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
             {
                 InitBook(LMSbook);
             }
-
+            Dbcontext.SaveChanges();
 
 
 
