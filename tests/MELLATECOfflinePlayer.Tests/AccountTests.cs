@@ -58,7 +58,6 @@ namespace MELLATECOfflinePlayer.Tests
             Assert.Equal("/Account/SignIn", Host.Location(host.SignIn("ogrenci")));
             Assert.Equal("Ayşe Yılmaz", UiJ);
             Assert.Equal("/Books", Host.Location(host.Get("Account/SignIn")));
-            Assert.Contains("Kitaplarım", Host.Text(host.Get("Books/Index")));
 
             Assert.Equal("/Account/SignIn", Host.Location(host.Get("Account/Exit")));
             Assert.Equal("", UiJ);

@@ -17,7 +17,7 @@ namespace MELLATECOfflinePlayer.Tests
         [Fact]
         public void ShelfPageRendersForTheSignedInUser()
         {
-            host.SignInAndSync("ogrenci");
+            host.SignIn("ogrenci");
             var page = Host.Text(host.Get("Books/Index"));
             Assert.Contains("Kitaplarım", page);
             Assert.Contains("'/Packages/5'", page);
