@@ -35,7 +35,7 @@ static class Program
     {
         dataFolder = Path.GetFullPath(args[0]);
         var listener = new HttpListener();
-        listener.Prefixes.Add(args.Length > 1 ? args[1] : "http://127.0.0.1:5080/");
+        listener.Prefixes.Add("http://127.0.0.1:5080/");
         listener.Start();
         Console.WriteLine("LMS stand-in listening, data from " + dataFolder);
         while (true)
@@ -81,10 +81,11 @@ static class Program
         else
         {
             var file = Path.Combine(dataFolder, path.TrimStart('/'));
+            var zippedFolder = Path.ChangeExtension(file, null);
             if (File.Exists(file))
                 Send(response, File.ReadAllBytes(file));
-            else if (file.EndsWith(".zip") && Directory.Exists(file.Substring(0, file.Length - 4)))
-                SendZip(response, file.Substring(0, file.Length - 4));
+            else if (file.EndsWith(".zip") && Directory.Exists(zippedFolder))
+                SendZip(response, zippedFolder);
             else
                 response.StatusCode = 404;
         }
