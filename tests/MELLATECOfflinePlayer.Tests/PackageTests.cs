@@ -39,6 +39,20 @@ namespace MELLATECOfflinePlayer.Tests
         }
 
         [Fact]
+        public void FailedDownloadIsNotMarkedDownloaded()
+        {
+            if (Downloaded(112)) host.Post("Books/DeletePackage", "id", "112");
+            host.StopLms();
+            try
+            {
+                Assert.Equal(true, host.Json("Books/DownloadPackage", "id", "112").ToObject<bool>());
+                System.Threading.Thread.Sleep(2000);
+                Assert.False(Downloaded(112));
+            }
+            finally { host.StartLms(); }
+        }
+
+        [Fact]
         public void DownloadAllFetchesEveryPartOfTheUnit()
         {
             foreach (var part in new[] { 111, 112 })

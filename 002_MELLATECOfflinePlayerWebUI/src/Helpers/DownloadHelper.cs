@@ -35,6 +35,8 @@ namespace MELLATEC.Offline.Player.Web.UI.Helpers
                     packageProgess = 0;
                     client.DownloadFileCompleted += (obj, arg) =>
                     {
+                        if (arg.Error != null || arg.Cancelled)
+                            return;
                         SharpZipLibHelper.EncryptFile(destination, enctrptedpath);
                         File.Delete(destination);
 
