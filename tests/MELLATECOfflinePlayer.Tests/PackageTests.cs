@@ -36,6 +36,7 @@ namespace MELLATECOfflinePlayer.Tests
             var stored = File.ReadAllBytes(Path.Combine(PartFolder(111), "111.sbencrypt"));
             Assert.NotEqual("PK", System.Text.Encoding.ASCII.GetString(stored, 0, 2));
             Assert.False(File.Exists(Path.Combine(PartFolder(111), "111.zip")));
+            Assert.Equal("101", Host.Text(host.Get("AsyncState/GetPackageStatus2")));
         }
 
         [Fact]

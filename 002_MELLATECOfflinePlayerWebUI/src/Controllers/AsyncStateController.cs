@@ -14,7 +14,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         public JsonResult GetPackageStatus2()
         {
-            return Json(DownloadHelper.packageProgess);
+            return Json(DownloadHelper.packageProgess, JsonRequestBehavior.AllowGet);
         }
 
     }
