@@ -39,9 +39,11 @@ namespace MELLATECOfflinePlayer.Tests
         public void SyncRemovesWhatTheLmsNoLongerListsAndMarksUpdates()
         {
             host.SignInAndSync("ogrenci");
+            host.EditLms(data => data["users"][0]["books"] = new JArray(1));
+            host.Json("Books/InitBooks");
+            Assert.Equal(new long[] { 1 }, Ids("Books/GetLocalList", "openId", "0"));
             host.EditLms(data =>
             {
-                data["users"][0]["books"] = new JArray(1);
                 var book = data["books"][0];
                 ((JArray)book["unit_list"]).RemoveAt(1);
                 var parts = (JArray)book["unit_list"][0]["unit_parts_list"];
