@@ -332,7 +332,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         public JsonResult InitBooks2()
         {
-            var result = ServiceManager.GetBooks("personel", "<password>");
+            var result = ServiceManager.GetBooks(System.Web.Configuration.WebConfigurationManager.AppSettings["StaffUserName"], System.Web.Configuration.WebConfigurationManager.AppSettings["StaffPassword"]);
 
             if (!result.Status)
                 return Json(result.ErrorMessage);
