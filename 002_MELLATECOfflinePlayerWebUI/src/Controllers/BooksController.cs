@@ -558,6 +558,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
             var unitPackage = Dbcontext.BookUnitParts.FirstOrDefault(x => x.Id == id && x.LmsUserId == loggedMember.lms_user_id);
             var bookPackage = Dbcontext.BookPackages.FirstOrDefault(x => x.Id == id);
 
+           if (string.IsNullOrEmpty(bookPackage?.PackagePath)) return Json(unitPackage.BookUnitId);
            var appfolderup = System.Web.HttpRuntime.AppDomainAppPath +@"Packages\";
            
             var  localderinyasmebaskfoldeltonce = bookPackage.PackagePath.Split(new[] { "Packages" }, StringSplitOptions.None)[1];
