@@ -20,7 +20,7 @@ namespace MELLATECOfflinePlayer.Tests
     public class Host : IDisposable
     {
         public static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
-        public static readonly string App = Path.Combine(Root, "002_MELLATECOfflinePlayerWebUI", "src");
+        public static readonly string App = Path.Combine(Root, "MELLATEC.Offline.Player.Web.UI");
         static readonly string StandIn = Path.Combine(Root, "stubs", "LmsStandIn");
         public readonly string LmsData = Path.Combine(Path.GetTempPath(), "lms-" + Guid.NewGuid().ToString("N"));
         readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:8086/") };
