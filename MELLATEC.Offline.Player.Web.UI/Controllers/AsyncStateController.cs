@@ -9,12 +9,12 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
         [HttpPost]
         public JsonResult GetPackageStatus()
         {
-            return Json(DownloadHelper.packageProgess);
+            return Json(DownloadHelper.packageProgress);
         }
 
         public JsonResult GetPackageStatus2()
         {
-            return Json(DownloadHelper.packageProgess, JsonRequestBehavior.AllowGet);
+            return Json(DownloadHelper.packageProgress, JsonRequestBehavior.AllowGet);
         }
 
     }

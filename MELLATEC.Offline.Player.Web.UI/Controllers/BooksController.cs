@@ -531,10 +531,10 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
         {
             var unitPart = Dbcontext.BookUnitParts.FirstOrDefault(x => x.Id == id && x.LmsUserId == loggedMember.lms_user_id);
             string destFolder = appFolder + "\\" + unitPart.BookUnitId + "\\" + unitPart.Id + "\\";
-            string destPackgeFile = destFolder + unitPart.Id + ".zip";
-            string destSecurePackgeFile = destFolder + unitPart.Id + ".sbencrypt";
+            string destPackageFile = destFolder + unitPart.Id + ".zip";
+            string destSecurePackageFile = destFolder + unitPart.Id + ".sbencrypt";
             DownloadHelper.CreateDirectoryIfNeed(destFolder);
-            DownloadHelper.DownloadPackage(ServiceManager.GetBookDownloadLink(unitPart.UnitMediaId, loggedMember.username, loggedMember.password), destPackgeFile, destSecurePackgeFile, unitPart.Id);
+            DownloadHelper.DownloadPackage(ServiceManager.GetBookDownloadLink(unitPart.UnitMediaId, loggedMember.username, loggedMember.password), destPackageFile, destSecurePackageFile, unitPart.Id);
             unitPart.IsUpdateAvailable = false;
             Dbcontext.SaveChanges();
             return true;
@@ -544,11 +544,11 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         {
             string Hedefklasor = (System.Web.HttpRuntime.AppDomainAppPath) + @"\arabellek" + "\\";
-             string destPackgeFile = Hedefklasor + dosyad;
+             string destPackageFile = Hedefklasor + dosyad;
 
             Helpers.DownloadHelper.CreateDirectoryIfNeed(Hedefklasor);
 
-            DownloadHelper.DownloadPackage2(adres, destPackgeFile);
+            DownloadHelper.DownloadPackage2(adres, destPackageFile);
 
             return true;
         }
@@ -568,7 +568,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
             var odkdizini = appfolderup + localderinyasmebaskfoldeltonce.Split(new[] { "\\" }, StringSplitOptions.None)[1]+"\\"+ unitPackage.BookUnitId + "\\" + unitPackage.Id +"\\";
 
 
-            var destPackgeFile = odkdizini + unitPackage.Id + ".zip";
+            var destPackageFile = odkdizini + unitPackage.Id + ".zip";
 
             var di = new DirectoryInfo(odkdizini);
 

@@ -9,7 +9,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Helpers
 {
     public class DownloadHelper
     {
-        public static int packageProgess = 0;
+        public static int packageProgress = 0;
         public static bool DownloadImage(string url, string destination)
         {
             try
@@ -25,27 +25,27 @@ namespace MELLATEC.Offline.Player.Web.UI.Helpers
                 return false;
             }
         }
-        public static bool DownloadPackage(string url,string destination,string enctrptedpath, long? unitId)
+        public static bool DownloadPackage(string url,string destination,string encryptedPath, long? unitId)
         {
             try
             {
                 Uri uri = new Uri(url);
                 using (var client = new WebClient())
                 {
-                    packageProgess = 0;
+                    packageProgress = 0;
                     client.DownloadFileCompleted += (obj, arg) =>
                     {
                         if (arg.Error != null || arg.Cancelled)
                             return;
-                        SharpZipLibHelper.EncryptFile(destination, enctrptedpath);
+                        SharpZipLibHelper.EncryptFile(destination, encryptedPath);
                         File.Delete(destination);
 
                         YDContext cntx = new YDContext();
                         var model = cntx.BookPackages.FirstOrDefault(x => x.Id == unitId);
-                        model.PackagePath = enctrptedpath;
+                        model.PackagePath = encryptedPath;
                         model.IsDownloaded = true;
                         cntx.SaveChanges();
-                        packageProgess = 101;
+                        packageProgress = 101;
                     };
                     client.DownloadProgressChanged += client_DownloadProgressChanged;
                     new System.Threading.Tasks.Task(() =>
@@ -101,7 +101,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Helpers
         static void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             
-             packageProgess = e.ProgressPercentage;
+             packageProgress = e.ProgressPercentage;
         }
 
         public static bool CreateDirectoryIfNeed(string path)
