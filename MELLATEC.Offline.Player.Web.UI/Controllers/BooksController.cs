@@ -45,7 +45,6 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         public ActionResult OpenPackage(int id)
         {
-            var LMSManager = new LMSIntegrationManager();
             XmlDocument doc = new XmlDocument();
 
             {
@@ -53,28 +52,23 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
                 var unitpart = Dbcontext.BookUnitParts.FirstOrDefault(x => x.Id == id && x.LmsUserId == loggedMember.lms_user_id);
                 var bookunit = Dbcontext.BookUnits.FirstOrDefault(x => x.Id == unitpart.BookUnitId);
                 var openid = Dbcontext.Books.FirstOrDefault(x => x.Id == bookunit.BookId).OpenId ?? 0;
-                String YedekFileFolder = appFolder +"\\tmp\\z\\";
-                var unzipFileFolder = YedekFileFolder;
+                var unzipFileFolder = appFolder + "\\tmp\\z\\";
                 var zipFile = unzipFileFolder + "temp.z";
 
                var path = (System.Text.RegularExpressions.Regex.Split(appFolder, @"Packages"))[0] + "Packages" + (System.Text.RegularExpressions.Regex.Split(unitpart.Package.PackagePath, @"Packages"))[1];
 
-                var foldern = appFolder + "\\tmp\\z\\";
-
                 Helpers.DownloadHelper.CreateDirectoryIfNeed(unzipFileFolder);
                 Helpers.SharpZipLibHelper.DecryptFile(path, zipFile);
                 Helpers.SharpZipLibHelper.ExtractZipFile(zipFile, "", unzipFileFolder);
-                System.IO.File.Delete(foldern + "temp.z");
-               doc.Load(foldern + "tincan.xml");
+                System.IO.File.Delete(zipFile);
+               doc.Load(unzipFileFolder + "tincan.xml");
 
-
-               XmlNode root = doc.DocumentElement.SelectSingleNode("/tincan/activities/activity/name");
                 var adr = doc.DocumentElement.ChildNodes[0].ChildNodes[0]["launch"].InnerText;
 
                     string encodeurl = string.Format(
                    @"is_offline_platform={0}&is_win_player=true&lrsendpoint={1}&lrsuname={2}&lrspass={3}&lrsactorname={4}&lrsactormail={5}&open_id={6}&SubeAdi={7}",
-                   LMSManager.CheckAccess() ? "false" : "true",
-                   Uri.EscapeDataString(LMSManager.LRSpath),
+                   ServiceManager.CheckAccess() ? "false" : "true",
+                   Uri.EscapeDataString(ServiceManager.LRSpath),
                    loggedMember.username,
                   loggedMember.password,
                   loggedMember.lms_name_surname,
@@ -82,23 +76,23 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
                    openid,loggedMember.sube
                   );
 
-                string folder7 = "/Packages/" + loggedMember.lms_user_id + "/" + foldern.Replace(appFolder, "").Replace('\\', '/');
+                string unzipFolderUrl = "/Packages/" + loggedMember.lms_user_id + "/" + unzipFileFolder.Replace(appFolder, "").Replace('\\', '/');
 
-               return Redirect(folder7 + adr + "?" + encodeurl);
+               return Redirect(unzipFolderUrl + adr + "?" + encodeurl);
             }
         }
 
         public bool _savesube(String secsube)
         {
-            var Dbcontextq = new YDContext();
+            var accountsContext = new YDContext();
 
-            foreach (var item in Dbcontextq.Accounts.Where(x => x.is_exited == false))
+            foreach (var item in accountsContext.Accounts.Where(x => x.is_exited == false))
             {
                 item.sube = secsube;
             }
 
 
-            Dbcontextq.SaveChanges();
+            accountsContext.SaveChanges();
             return true;
 
         }
@@ -106,10 +100,10 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
         public void savestatement(String statement)
         {
 
-            var tempp = new Statement();
-            tempp.user_id = loggedMember.Id;
-            tempp.statement_json = statement;
-            Dbcontext.Statements.Add(tempp);
+            var newStatement = new Statement();
+            newStatement.user_id = loggedMember.Id;
+            newStatement.statement_json = statement;
+            Dbcontext.Statements.Add(newStatement);
             Dbcontext.SaveChanges();
 
 
@@ -121,9 +115,9 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
             var currID = loggedMember.Id;
 
-            var oo = Dbcontext.Statements.Where(x => x.user_id == currID).Select(x => x.statement_json).ToList();
+            var statements = Dbcontext.Statements.Where(x => x.user_id == currID).Select(x => x.statement_json).ToList();
 
-            return Json(oo);
+            return Json(statements);
         }
 
         [HttpPost]
@@ -132,8 +126,8 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
             if (!value) return Json(false);
 
             var currID = loggedMember.Id;
-            var getweb = Dbcontext.Statements.Where(x => x.user_id == currID).ToList();
-            Dbcontext.Statements.RemoveRange(getweb);
+            var statements = Dbcontext.Statements.Where(x => x.user_id == currID).ToList();
+            Dbcontext.Statements.RemoveRange(statements);
             Dbcontext.SaveChanges();
 
             return Json(true);
@@ -166,7 +160,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         private void updateBook(LMSBook book)
         {
-            var DbBook = Dbcontext.Books.FirstOrDefault(x => x.Id == book.Id && x.LmsUserId == (long?)loggedMember.lms_user_id);
+            var DbBook = Dbcontext.Books.FirstOrDefault(x => x.Id == book.Id && x.LmsUserId == loggedMember.lms_user_id);
 
             var dbsube = Dbcontext.Subelers.FirstOrDefault(x => x.subeid == book.OpenId && x.bookid == book.Id && x.userid == loggedMember.lms_user_id);
             if (book.SubeAd != null) { 
@@ -337,7 +331,6 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
             if (!result.Status)
                 return Json(result.ErrorMessage);
 
-            var BookIdList = result.BookList.Select(x => (long?)x.Id).ToList();
             foreach (var LMSbook in result.BookList)
             {
                 InitBook(LMSbook);
@@ -442,8 +435,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         public static void verrardel() {
 
-            var bak = new BooksController();
-            bak._verrardel(); 
+            new BooksController()._verrardel();
         }
 
         public void verrarac()
@@ -561,16 +553,13 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
            if (string.IsNullOrEmpty(bookPackage?.PackagePath)) return Json(unitPackage.BookUnitId);
            var appfolderup = System.Web.HttpRuntime.AppDomainAppPath +@"Packages\";
            
-            var  localderinyasmebaskfoldeltonce = bookPackage.PackagePath.Split(new[] { "Packages" }, StringSplitOptions.None)[1];
+            var packagePathInPackages = bookPackage.PackagePath.Split(new[] { "Packages" }, StringSplitOptions.None)[1];
             
 
 
-            var odkdizini = appfolderup + localderinyasmebaskfoldeltonce.Split(new[] { "\\" }, StringSplitOptions.None)[1]+"\\"+ unitPackage.BookUnitId + "\\" + unitPackage.Id +"\\";
+            var partFolder = appfolderup + packagePathInPackages.Split(new[] { "\\" }, StringSplitOptions.None)[1]+"\\"+ unitPackage.BookUnitId + "\\" + unitPackage.Id +"\\";
 
-
-            var destPackageFile = odkdizini + unitPackage.Id + ".zip";
-
-            var di = new DirectoryInfo(odkdizini);
+            var di = new DirectoryInfo(partFolder);
 
             di.Delete(true);
 
@@ -591,9 +580,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
         public DateTime? verskontrol()
         {
-            var mm = loggedMember.versno;
-
-            return mm;
+            return loggedMember.versno;
 
         }
 
