@@ -540,7 +540,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Controllers
 
             Helpers.DownloadHelper.CreateDirectoryIfNeed(Hedefklasor);
 
-            DownloadHelper.DownloadPackage2(adres, destPackageFile);
+            DownloadHelper.DownloadUpdate(adres, destPackageFile);
 
             return true;
         }

@@ -64,7 +64,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Helpers
             }
         }
 
-        public static bool DownloadPackage2(string url, string destination)
+        public static bool DownloadUpdate(string url, string destination)
         {
             try
             {

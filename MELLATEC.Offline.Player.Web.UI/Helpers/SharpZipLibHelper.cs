@@ -65,7 +65,7 @@ namespace MELLATEC.Offline.Player.Web.UI.Helpers
             }
         }
 
-        public static void ExtractZipFile2(String archiveFilenameIn, String outFolder)
+        public static void ExtractUpdateZipFile(String archiveFilenameIn, String outFolder)
         {
             ZipFile zf = null;
             try
